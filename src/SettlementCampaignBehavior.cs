@@ -88,13 +88,13 @@ namespace SettlementStash
 
         public override void SyncData(IDataStore dataStore)
         {
-            // A failed sync leaves the field as it was; the exception is swallowed.
+            // A failed sync leaves the field as it was and tells the player why.
             try
             {
                 dataStore.SyncData("stashRosters", ref stashRosters);
             }
             catch (Exception Ex)
-            {}
+            { DisplayMessage("Stash sync failed: " + Ex.Message); }
         }
 
         /// <summary>
