@@ -93,8 +93,8 @@ namespace SettlementStash
             {
                 dataStore.SyncData("stashRosters", ref stashRosters);
             }
-            catch (Exception Ex)
-            { DisplayMessage("Stash sync failed: " + Ex.Message); }
+            catch (Exception ex)
+            { DisplayMessage("Stash sync failed: " + ex.Message); }
         }
 
         /// <summary>
